@@ -168,10 +168,10 @@ namespace Calculator.MathLibrary
         }
 
         // A number has digits with one decimal point, '.' or ',', and may end in the exponent
-        // that double.ToString() writes, such as E+18 or E-05.
+        // that double.ToString() writes, such as E+18 or E-05. Spaces before it were skipped by
+        // AcceptWord in ParsePrimary.
         private double ParseNumber()
         {
-            SkipSpaces();
             int start = position;
             int digits = SkipDigits();
             if (position < text.Length && (text[position] == '.' || text[position] == ','))
@@ -216,13 +216,13 @@ namespace Calculator.MathLibrary
 
         private double Root(double x, double n)
         {
-            if (n == 0 || (x < 0 && n % 2 == 0))
+            if (n == 0)
             {
                 mathError = true;
                 return double.NaN;
             }
-            // An odd degree takes the root of a negative number from its magnitude; a fractional
-            // degree of a negative number gives NaN, which Finite reports.
+            // An odd degree takes the root of a negative number from its magnitude; an even or
+            // fractional degree of a negative number gives NaN, which Finite reports.
             double root = x < 0 && Math.Abs(n % 2) == 1 ? -Math.Pow(-x, 1 / n) : Math.Pow(x, 1 / n);
             // Pow can miss a whole root in the last digit (the cube root of 64 as 3.9999999999999996).
             double whole = Math.Round(root);
